@@ -1,0 +1,6 @@
+using UnityEngine;
+using System.Collections;
+
+public class FoodRandomPlayer : MonoBehaviour {
+    public int ColorID;
+}
