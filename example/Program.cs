@@ -1,31 +1,80 @@
-// The start, playing Unity's part: loads the scene against the server and plays its frames.
-// Usage: example NICK [HOST] [PORT]
+// The start, playing Unity's part: loads the scene against the server, plays its frames, is the
+// joystick and the buttons, and prints the screen. Usage: example NICK [HOST] [PORT]
+// Commands on standard input, one a line: "H V SECONDS" holds the joystick and plays, "split" and
+// "fire" press the buttons; at the end of input the player leaves the table.
+using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.Threading;
+using TMPro;
 using UnityEngine;
 
 public static class Program
 {
-    static readonly Stopwatch clock = Stopwatch.StartNew();
-    static long frames;
-
     public static void Main(string[] args)
     {
         Scene.Build(args[0], args.Length > 1 ? args[1] : "localhost", args.Length > 2 ? int.Parse(args[2]) : 7777);
         // Until the own cell is on the table, five seconds at most.
         for (int i = 0; i < 300 && GameObject.FindGameObjectWithTag("myPlayer") == null; i++)
             Play(1);
+        Screen();
+        CNJoystick joystick = GameObject.Find("Camera").GetComponent<CNJoystick>();
+        string line;
+        while ((line = Console.ReadLine()) != null)
+        {
+            string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            if (words.Length == 3)
+            {
+                joystick.Horizontal = float.Parse(words[0], CultureInfo.InvariantCulture);
+                joystick.Vertical = float.Parse(words[1], CultureInfo.InvariantCulture);
+                Play((int)(float.Parse(words[2], CultureInfo.InvariantCulture) * 60));
+            }
+            else if (line.Trim() == "split" || line.Trim() == "fire")
+            {
+                foreach (GameObject cell in GameObject.FindGameObjectsWithTag("myPlayer"))
+                {
+                    if (line.Trim() == "split") cell.GetComponent<PlayerController>().split();
+                    else cell.GetComponent<PlayerController>().PlayerFire();
+                }
+                Play(1);
+            }
+            else continue;
+            Screen();
+        }
+        GameObject.FindGameObjectWithTag("multiplayer").GetComponent<MultiplayerController>().userLeaveFromTable();
     }
 
     // Plays frames at 60 a second in real time.
     static void Play(int count)
     {
-        for (int i = 0; i < count; i++)
+        Stopwatch clock = Stopwatch.StartNew();
+        for (int i = 1; i <= count; i++)
         {
             Host.Frame(1f / 60);
-            frames++;
-            int wait = (int)(frames * 1000 / 60 - clock.ElapsedMilliseconds);
+            int wait = (int)(i * 1000 / 60 - clock.ElapsedMilliseconds);
             if (wait > 0) Thread.Sleep(wait);
         }
+    }
+
+    // The zoom, then each object in view whose sprite shows: its tag and position, and the mass and
+    // name of cells and opponents.
+    static void Screen()
+    {
+        GameObject view = GameObject.FindGameObjectWithTag("MainCamera");
+        float size = view.GetComponent<Camera>().orthographicSize;
+        Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "zoom {0:0.00}", size));
+        foreach (string tag in new[] { "myPlayer", "opponent", "food", "destroyer", "firebullet" })
+            foreach (GameObject thing in GameObject.FindGameObjectsWithTag(tag))
+            {
+                Vector3 at = thing.transform.position;
+                if (!thing.GetComponent<Renderer>().enabled || Math.Abs(at.x - view.transform.position.x) > size || Math.Abs(at.y - view.transform.position.y) > size)
+                    continue;
+                string text = string.Format(CultureInfo.InvariantCulture, "{0} {1:0.00} {2:0.00}", tag, at.x, at.y);
+                if (thing.GetComponent<PlayerController>() != null)
+                    text += " " + thing.GetComponent<PlayerController>()._myMass + " " + thing.GetComponentInChildren<TextMeshPro>().text;
+                if (thing.GetComponent<OpponentPlayer>() != null)
+                    text += " " + thing.GetComponent<OpponentPlayer>()._myMass + " " + thing.GetComponentInChildren<TextMeshPro>().text;
+                Console.WriteLine(text);
+            }
     }
 }

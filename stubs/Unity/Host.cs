@@ -63,13 +63,13 @@ namespace UnityEngine
         // Two root objects touch while an enabled CapsuleCollider of each overlaps the other's.
         static void Triggers()
         {
-            List<GameObject> roots = scene.Where(g => g.transform.parent == null).ToList();
+            var roots = scene.Where(g => g.transform.parent == null).Select(g => (g, Capsules(g).Select(c => c.bounds).ToList())).ToList();
             touching.RemoveWhere(p => p.Item1.destroyed || p.Item2.destroyed);
             for (int i = 0; i < roots.Count; i++)
                 for (int j = i + 1; j < roots.Count; j++)
                 {
-                    GameObject a = roots[i], b = roots[j];
-                    bool touches = Capsules(a).Any(ca => Capsules(b).Any(cb => Overlap(ca.bounds, cb.bounds)));
+                    GameObject a = roots[i].g, b = roots[j].g;
+                    bool touches = roots[i].Item2.Any(ba => roots[j].Item2.Any(bb => Overlap(ba, bb)));
                     string message = touches && touching.Add((a, b)) ? "OnTriggerEnter" : !touches && touching.Remove((a, b)) ? "OnTriggerExit" : null;
                     if (message == null) continue;
                     Send(a, message, b);
