@@ -38,7 +38,7 @@ public class GameServer : IDisposable
         new Thread(() =>
         {
             try { while (true) { TcpClient client = listener.AcceptTcpClient(); new Thread(() => Serve(client)) { IsBackground = true }.Start(); } }
-            catch (SocketException) { }
+            catch (Exception e) when (e is SocketException || e is InvalidOperationException) { }
         }) { IsBackground = true }.Start();
     }
 
@@ -78,7 +78,7 @@ public class GameServer : IDisposable
                 }
             }
         }
-        catch (IOException) { }
+        catch (Exception e) when (e is IOException || e is ObjectDisposedException) { }
         lock (table) table.Remove(writer);
         client.Close();
     }
