@@ -23,17 +23,18 @@ public static class Program
         while ((line = Console.ReadLine()) != null)
         {
             string[] words = line.Split(' ', StringSplitOptions.RemoveEmptyEntries);
+            string command = line.Trim();
             if (words.Length == 3)
             {
                 joystick.Horizontal = float.Parse(words[0], CultureInfo.InvariantCulture);
                 joystick.Vertical = float.Parse(words[1], CultureInfo.InvariantCulture);
                 Play((int)(float.Parse(words[2], CultureInfo.InvariantCulture) * 60));
             }
-            else if (line.Trim() == "split" || line.Trim() == "fire")
+            else if (command == "split" || command == "fire")
             {
                 foreach (GameObject cell in GameObject.FindGameObjectsWithTag("myPlayer"))
                 {
-                    if (line.Trim() == "split") cell.GetComponent<PlayerController>().split();
+                    if (command == "split") cell.GetComponent<PlayerController>().split();
                     else cell.GetComponent<PlayerController>().PlayerFire();
                 }
                 Play(1);
@@ -70,10 +71,9 @@ public static class Program
                 if (!thing.GetComponent<Renderer>().enabled || Math.Abs(at.x - view.transform.position.x) > size || Math.Abs(at.y - view.transform.position.y) > size)
                     continue;
                 string text = string.Format(CultureInfo.InvariantCulture, "{0} {1:0.00} {2:0.00}", tag, at.x, at.y);
-                if (thing.GetComponent<PlayerController>() != null)
-                    text += " " + thing.GetComponent<PlayerController>()._myMass + " " + thing.GetComponentInChildren<TextMeshPro>().text;
-                if (thing.GetComponent<OpponentPlayer>() != null)
-                    text += " " + thing.GetComponent<OpponentPlayer>()._myMass + " " + thing.GetComponentInChildren<TextMeshPro>().text;
+                int? mass = thing.GetComponent<PlayerController>()?._myMass ?? thing.GetComponent<OpponentPlayer>()?._myMass;
+                if (mass != null)
+                    text += " " + mass + " " + thing.GetComponentInChildren<TextMeshPro>().text;
                 Console.WriteLine(text);
             }
     }
