@@ -339,8 +339,9 @@ public class PlayerController : MonoBehaviour {
                 _CrashedAgar.GetComponent<OpponentPlayer>().DestroyMe();
             }
             // Because the eat branch has just set _destroyMe, at most one branch runs per check.
-            // Losing hides this cell, and losing the last cell leaves the table.
-            if (_myMass < _CrashedAgar.GetComponent<OpponentPlayer>()._myMass * 1.25f && !_CrashedAgar.GetComponent<OpponentPlayer>()._destroyMe)
+            // Losing, to an opponent of 1.25 times this mass or more, hides this cell, and losing
+            // the last cell leaves the table.
+            if (_CrashedAgar.GetComponent<OpponentPlayer>()._myMass >= _myMass * 1.25f && !_CrashedAgar.GetComponent<OpponentPlayer>()._destroyMe)
             {
                 GetComponent<SpriteRenderer>().enabled = false;
                 this.GetComponentInChildren<TextMeshPro>().text = string.Empty;

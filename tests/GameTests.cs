@@ -260,6 +260,11 @@ public class GameTests : IDisposable
         Assert.False(eaten.GetComponent<SpriteRenderer>().enabled);
         Play(1);
         Assert.True(eaten == null);
+        Say("Location 20 20 180 Dave dave");
+        Place(cell, 20, 20);
+        Until(() => Opponent() != null);
+        Play(0.5f);
+        Assert.True(cell.GetComponent<SpriteRenderer>().enabled);
         Say("Location -10 -10 300 Carl carl");
         Place(cell, -10, -10);
         Until(() => !cell.GetComponent<SpriteRenderer>().enabled);
