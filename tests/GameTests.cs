@@ -203,10 +203,10 @@ public class GameTests : IDisposable
         Place(cell, destroyers[0].transform.position.x, destroyers[0].transform.position.y);
         Play(0.1f);
         Assert.Single(Cells());
-        cell._myMass = 100;
+        cell._myMass = 80;
         Place(cell, destroyers[1].transform.position.x, destroyers[1].transform.position.y);
         Play(0.1f);
-        Assert.Equal(new[] { 30, 30, 40 }, Cells().Select(c => c._myMass));
+        Assert.Equal(new[] { 24, 24, 32 }, Cells().Select(c => c._myMass));
         Expect("DestroyDestroy\t2\t" + destroyers[1].GetComponent<DestroyerController>().DestroyerID);
         Assert.True(destroyers[1] == null);
     }
