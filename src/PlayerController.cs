@@ -381,12 +381,12 @@ public class PlayerController : MonoBehaviour {
         GameObject[] myPlayers2 = GameObject.FindGameObjectsWithTag("myPlayer");
         if (_Maincamera != null)
         {
-            // Zoom is rebuilt from 4.1, adding 0.015 per mass unit across all own cells. A total
-            // of 200 gives 7.1.
+            // Zoom is rebuilt from 4.1, adding 0.015 per mass unit across all own cells, and no
+            // more cells once it has passed 20. A total of 200 gives 7.1.
             _Maincamera.GetComponent<Camera>().orthographicSize = 4.1f;
-            if (_Maincamera.GetComponent<Camera>().orthographicSize <= 20)
+            foreach (GameObject players in myPlayers2)
             {
-                foreach (GameObject players in myPlayers2)
+                if (_Maincamera.GetComponent<Camera>().orthographicSize <= 20)
                 {
                     _Maincamera.GetComponent<Camera>().orthographicSize += players.GetComponent<PlayerController>()._myMass * 0.015f;
                 }
