@@ -168,7 +168,7 @@ public class PlayerController : MonoBehaviour {
         {
             // Speed falls by 1 per 220 mass and is floored at 2. Mass 220 gives 6.7, and any mass
             // from 1254 up gives 2. Both branches use the same rule.
-            _movementSpeed = 7.7m - (decimal)_myMass / 220m;
+            _movementSpeed = 7.7m - _myMass / 220m;
             if (_movementSpeed < 2)
             {
                 _movementSpeed = 2;
@@ -176,7 +176,7 @@ public class PlayerController : MonoBehaviour {
         }
         else
         {
-            _movementSpeed = 7.7m - (decimal)_myMass / 220m;
+            _movementSpeed = 7.7m - _myMass / 220m;
             if (_movementSpeed < 2)
             {
                 _movementSpeed = 2;
@@ -242,8 +242,7 @@ public class PlayerController : MonoBehaviour {
         }
         if (40 - (_myMass / 40) < 1)
         {
-            double x = (double)_myMass / 70;
-            _decreaseTime = (float)System.Math.Cos(x);
+            _decreaseTime = (float)System.Math.Cos((double)_myMass / 70);
         }
         if (_timer > _decreaseTime)
         {
@@ -412,13 +411,13 @@ public class PlayerController : MonoBehaviour {
             if (_isUsingCustomImage)
             {
                 newPlayer.GetComponent<SpriteRenderer>().sprite = this.GetComponent<SpriteRenderer>().sprite;
-                newPlayer.GetComponent<PlayerController>()._playerImage.GetComponent<SpriteRenderer>().sprite = Resources.Load("Rounds/" + _MultiplayerController.GetComponent<MultiplayerController>()._ColorID, typeof(Sprite)) as Sprite; ;
+                newPlayer.GetComponent<PlayerController>()._playerImage.GetComponent<SpriteRenderer>().sprite = Resources.Load("Rounds/" + _MultiplayerController.GetComponent<MultiplayerController>()._ColorID, typeof(Sprite)) as Sprite;
             }
             else
             {
                 newPlayer.GetComponent<SpriteRenderer>().sprite = this.GetComponent<SpriteRenderer>().sprite;
             }
-            _newPlayerMass = (int)System.Math.Round((decimal)(_myMyMass / (kacParca - 1)));
+            _newPlayerMass = _myMyMass / (kacParca - 1);
             CalculateScale();
             // Each new cell gets a fresh GUID as its agar ID, and the server is told its position
             // and mass.
@@ -441,7 +440,7 @@ public class PlayerController : MonoBehaviour {
             if (_isUsingCustomImage)
             {
                 newPlayer.GetComponent<SpriteRenderer>().sprite = this.GetComponent<SpriteRenderer>().sprite;
-                newPlayer.GetComponent<PlayerController>()._playerImage.GetComponent<SpriteRenderer>().sprite = Resources.Load("Rounds/" + _MultiplayerController.GetComponent<MultiplayerController>()._ColorID, typeof(Sprite)) as Sprite; ;
+                newPlayer.GetComponent<PlayerController>()._playerImage.GetComponent<SpriteRenderer>().sprite = Resources.Load("Rounds/" + _MultiplayerController.GetComponent<MultiplayerController>()._ColorID, typeof(Sprite)) as Sprite;
             }
             else
             {
