@@ -377,17 +377,17 @@ public class PlayerController : MonoBehaviour {
 
     public void changeCamera()
     {
-        GameObject[] myPlayers2 = GameObject.FindGameObjectsWithTag("myPlayer");
+        GameObject[] myPlayers = GameObject.FindGameObjectsWithTag("myPlayer");
         if (_Maincamera != null)
         {
             // Zoom is rebuilt from 4.1, adding 0.015 per mass unit across all own cells, and no
             // more cells once it has passed 20. A total of 200 gives 7.1.
             _Maincamera.GetComponent<Camera>().orthographicSize = 4.1f;
-            foreach (GameObject players in myPlayers2)
+            foreach (GameObject player in myPlayers)
             {
                 if (_Maincamera.GetComponent<Camera>().orthographicSize <= 20)
                 {
-                    _Maincamera.GetComponent<Camera>().orthographicSize += players.GetComponent<PlayerController>()._myMass * 0.015f;
+                    _Maincamera.GetComponent<Camera>().orthographicSize += player.GetComponent<PlayerController>()._myMass * 0.015f;
                 }
             }
         }
@@ -404,7 +404,7 @@ public class PlayerController : MonoBehaviour {
         int _newPlayerMass;
         // New cells share 3/5 of the mass using integer division: mass 100 over two pieces gives
         // 30 each. Each spawns up to 1.2 × scale × 10 away on each axis.
-        int _myMyMass = this._myMass * 3 / 5;
+        int _sharedMass = this._myMass * 3 / 5;
         for (int i = 0; i < kacParca - 1; i++)
         {
             GameObject newPlayer = Instantiate(Resources.Load("myPlayer"), new Vector3(this.transform.position.x + UnityEngine.Random.Range(-1.2f,1.2f) * this.transform.localScale.x * 10f, this.transform.position.y + UnityEngine.Random.Range(-1.2f, 1.2f) * this.transform.localScale.y * 10f, 9.8f), Quaternion.identity) as GameObject;
@@ -417,7 +417,7 @@ public class PlayerController : MonoBehaviour {
             {
                 newPlayer.GetComponent<SpriteRenderer>().sprite = this.GetComponent<SpriteRenderer>().sprite;
             }
-            _newPlayerMass = _myMyMass / (kacParca - 1);
+            _newPlayerMass = _sharedMass / (kacParca - 1);
             CalculateScale();
             // Each new cell gets a fresh GUID as its agar ID, and the server is told its position
             // and mass.
