@@ -280,11 +280,8 @@ public class PlayerController : MonoBehaviour {
             // The integer Range excludes its upper bound, so this always passes 3, and two new
             // cells are spawned. They are split from the mass before it is reduced below.
             DestroyerSplit(UnityEngine.Random.Range(3,4));
-            if (_myMass >= 80) // this if provides, the player's mass halves
-            {
-                // Keeps 40%: mass 100 becomes 40, and the two new cells get 30 each.
-                _myMass = _myMass * 2 / 5;
-            }
+            // Keeps 40%: mass 100 becomes 40, and the two new cells get 30 each.
+            _myMass = _myMass * 2 / 5;
             CalculateSpeed();
             CalculateScale();
             _MultiplayerController.GetComponent<MultiplayerController>().SendDestroyDestroy(input.gameObject.GetComponent<DestroyerController>().DestroyerID);
